@@ -34,11 +34,13 @@ while ((line = Console.ReadLine()) != null)
             script.RaiseConsoleCommand(words[1]);
             break;
         case "wait":
-            for (int time = script.Interval; time <= int.Parse(words[1]); time += script.Interval)
+            int ms = int.Parse(words[1]);
+            for (int time = script.Interval; time <= ms; time += script.Interval)
             {
                 Thread.Sleep(script.Interval);
                 script.RaiseTick();
             }
+            Thread.Sleep(ms % script.Interval);
             break;
     }
 }

@@ -66,9 +66,11 @@ namespace Un4seen.Bass
         private static bool SetState(int handle, BASSActive state)
         {
             Stream stream = Find(handle);
-            if (stream != null)
-                Console.WriteLine("BASS stream " + handle + ": " + (stream.State = state) + ", volume " + stream.Volume().ToString("0.###"));
-            return stream != null;
+            if (stream == null)
+                return false;
+            stream.State = state;
+            Console.WriteLine("BASS stream " + handle + ": " + state + ", volume " + stream.Volume().ToString("0.###"));
+            return true;
         }
     }
 }
